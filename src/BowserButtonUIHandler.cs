@@ -1,0 +1,151 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using UnityEngine.XR;
+
+namespace Bowser.Legacy
+{
+	/// <summary>
+	/// Adds click haptics, hover haptics and a click sound to UI EventTriggers, using the XR left
+	/// and right controllers.
+	/// </summary>
+	public class BowserButtonUIHandler
+	{	
+		private IBowserButtonTriggerHandler triggerHandler;
+
+		/// <summary>
+		/// Both devices are resolved once, when the object is constructed. A controller connected
+		/// later is not picked up.
+		/// </summary>
+		private InputDevice deviceLeft = InputDevices.GetDeviceAtXRNode(XRNode.LeftHand);
+		private InputDevice deviceRight = InputDevices.GetDeviceAtXRNode(XRNode.RightHand);
+
+		private float clickHapticsAmplitude = 0.9f;
+		private float clickHapticsDuration = 0.1f;
+
+		private float hoverHapticsAmplitude = 0.3f;
+		private float hoverHapticsDuration = 0.005f;
+
+		private BowserButtonData.SoundEffect clickSound = BowserButtonData.SoundEffect.Generic2d;
+
+		public BowserButtonUIHandler(IBowserButtonTriggerHandler triggerHandler)
+		{
+			this.triggerHandler = triggerHandler;
+		}
+
+		public void SetUpButtonEffects(EventTrigger[] triggers)
+		{
+			foreach (EventTrigger trigger in triggers)
+			{
+				AddEvents(trigger);
+			}
+		}
+
+		public void RemoveButtonEffects(EventTrigger[] triggers)
+		{
+			foreach (EventTrigger trigger in triggers)
+			{
+				RemoveEvents(trigger);
+			}
+		}
+
+		private void AddEvents(EventTrigger trigger)
+		{
+			var onClickEntry = new EventTrigger.Entry();
+			var onHoverEntry = new EventTrigger.Entry();
+			var onClickSoundEntry = new EventTrigger.Entry();
+
+			//Haptics on Click
+			onClickEntry.eventID = EventTriggerType.PointerClick;
+			//Haptics on Hover
+			onHoverEntry.eventID = EventTriggerType.PointerEnter;
+			//Play SFX on Click
+			onClickSoundEntry.eventID = EventTriggerType.PointerClick;
+
+			onClickEntry.callback.AddListener((_) => { PlayClickHaptics(); });
+			onHoverEntry.callback.AddListener((_) => { PlayHoverHaptics(); });
+			onClickSoundEntry.callback.AddListener((_) => { PlayClickSound(trigger.transform); });
+
+			trigger.triggers.Add(onClickEntry);
+			trigger.triggers.Add(onHoverEntry);
+			trigger.triggers.Add(onClickSoundEntry);
+		}
+
+		private void RemoveEvents(EventTrigger trigger)
+		{
+			foreach (EventTrigger.Entry entry in trigger.triggers)
+			{
+				// Each lambda here is a new delegate instance, so none of them match the ones
+				// added in AddEvents. The added entries also remain in trigger.triggers.
+				entry.callback.RemoveListener((_) => { PlayClickHaptics(); });
+				entry.callback.RemoveListener((_) => { PlayHoverHaptics(); });
+				entry.callback.RemoveListener((_) => { PlayClickSound(trigger.transform); });
+			}
+		}
+
+		private void PlayClickHaptics()
+		{
+			InputDevice? activeDevice = GetActiveDevice();
+
+			if (activeDevice != null)
+			{
+				if (activeDevice == deviceLeft)
+				{
+					deviceLeft.SendHapticImpulse(1u, clickHapticsAmplitude, clickHapticsDuration);
+				}
+
+				if (activeDevice == deviceRight)
+				{
+					deviceRight.SendHapticImpulse(1u, clickHapticsAmplitude, clickHapticsDuration);
+				}
+			}
+		}
+
+		private void PlayHoverHaptics()
+		{
+			InputDevice? activeDevice = GetActiveDevice();
+
+			if (activeDevice != null)
+			{
+				if (activeDevice == deviceLeft)
+				{
+					deviceLeft.SendHapticImpulse(1u, hoverHapticsAmplitude, hoverHapticsDuration);
+				}
+
+				if (activeDevice == deviceRight)
+				{
+					deviceRight.SendHapticImpulse(1u, hoverHapticsAmplitude, hoverHapticsDuration);
+				}
+			}
+		}
+
+		private void PlayClickSound(Transform buttonTransform)
+		{
+			triggerHandler.OnButtonClicked(buttonTransform.position, clickSound);
+		}
+
+		public void EnableButton(Button button, bool active)
+		{
+			button.interactable = active;
+		}
+
+		/// <summary>
+		/// Returns the first controller that reports a trigger value, left before right. The value
+		/// itself is ignored, so this reflects whether the feature can be read, not whether the
+		/// trigger is pulled.
+		/// </summary>
+		private InputDevice? GetActiveDevice()
+		{
+			if (deviceLeft.TryGetFeatureValue(CommonUsages.trigger, out _))
+			{
+				return deviceLeft;
+			}
+			if (deviceRight.TryGetFeatureValue(CommonUsages.trigger, out _))
+			{
+				return deviceRight;
+			}
+
+			return null;
+		}
+	}
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Bowser.Legacy
+{
+	/// <summary>
+	/// Marker component with no members.
+	/// </summary>
+	public class BowserPointerData : MonoBehaviour
+	{
+	}
+}
