@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -27,6 +28,11 @@ namespace Bowser.Legacy
 		private float hoverHapticsDuration = 0.005f;
 
 		private BowserButtonData.SoundEffect clickSound = BowserButtonData.SoundEffect.Generic2d;
+
+		/// <summary>
+		/// The entries that AddEvents put into the triggers, until RemoveEvents takes them out.
+		/// </summary>
+		private readonly List<EventTrigger.Entry> addedEntries = new List<EventTrigger.Entry>();
 
 		public BowserButtonUIHandler(IBowserButtonTriggerHandler triggerHandler)
 		{
@@ -69,18 +75,13 @@ namespace Bowser.Legacy
 			trigger.triggers.Add(onClickEntry);
 			trigger.triggers.Add(onHoverEntry);
 			trigger.triggers.Add(onClickSoundEntry);
+			addedEntries.AddRange(new[] { onClickEntry, onHoverEntry, onClickSoundEntry });
 		}
 
 		private void RemoveEvents(EventTrigger trigger)
 		{
-			foreach (EventTrigger.Entry entry in trigger.triggers)
-			{
-				// Each lambda here is a new delegate instance, so none of them match the ones
-				// added in AddEvents. The added entries also remain in trigger.triggers.
-				entry.callback.RemoveListener((_) => { PlayClickHaptics(); });
-				entry.callback.RemoveListener((_) => { PlayHoverHaptics(); });
-				entry.callback.RemoveListener((_) => { PlayClickSound(trigger.transform); });
-			}
+			// Entries that other code added to the trigger stay.
+			trigger.triggers.RemoveAll(entry => addedEntries.Remove(entry));
 		}
 
 		private void PlayClickHaptics()

@@ -16,11 +16,6 @@ namespace UnityEngine.Events
 			listeners += call;
 		}
 
-		public void RemoveListener(UnityAction<T0> call)
-		{
-			listeners -= call;
-		}
-
 		public void Invoke(T0 arg0)
 		{
 			listeners?.Invoke(arg0);

@@ -48,6 +48,26 @@ namespace Bowser.Legacy.Tests
 		}
 
 		[Fact]
+		public void RemoveButtonEffectsTakesBackOnlyWhatSetUpAdded()
+		{
+			XRController left = InputDevices.Connect(XRNode.LeftHand);
+			var uiHandler = new BowserButtonUIHandler(recorder);
+			int ownClicks = 0;
+			var ownEntry = new EventTrigger.Entry { eventID = EventTriggerType.PointerClick };
+			ownEntry.callback.AddListener(_ => ownClicks++);
+			trigger.triggers.Add(ownEntry);
+
+			uiHandler.SetUpButtonEffects(new[] { trigger });
+			uiHandler.RemoveButtonEffects(new[] { trigger });
+			trigger.OnPointerClick(new PointerEventData());
+			trigger.OnPointerEnter(new PointerEventData());
+
+			Assert.Empty(left.hapticImpulses);
+			Assert.Empty(recorder.clicks);
+			Assert.Equal(1, ownClicks);
+		}
+
+		[Fact]
 		public void EnableButtonSetsInteractable()
 		{
 			Button button = new GameObject("Ok").AddComponent<Button>();
