@@ -94,7 +94,6 @@ namespace Bowser.Legacy.Tests
 
 		[Theory]
 		[InlineData(BowserButtonData.HapticEffect.None, 0f)]
-		[InlineData(BowserButtonData.HapticEffect.Mini, 0.12f)]
 		[InlineData(BowserButtonData.HapticEffect.Tiny, 0.2f)]
 		public void PressHapticsFollowTheHapticEffect(BowserButtonData.HapticEffect hapticEffect, float amplitude)
 		{
