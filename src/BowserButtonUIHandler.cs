@@ -131,17 +131,19 @@ namespace Bowser.Legacy
 		}
 
 		/// <summary>
-		/// Returns the first controller that reports a trigger value, left before right. The value
-		/// itself is ignored, so this reflects whether the feature can be read, not whether the
-		/// trigger is pulled.
+		/// Returns the controller whose trigger is pulled further, of those that report a trigger
+		/// value. On a tie, such as a hover with neither trigger pulled, the left one is returned.
 		/// </summary>
 		private InputDevice? GetActiveDevice()
 		{
-			if (deviceLeft.TryGetFeatureValue(CommonUsages.trigger, out _))
+			bool rightReports = deviceRight.TryGetFeatureValue(CommonUsages.trigger, out float rightTrigger);
+
+			if (deviceLeft.TryGetFeatureValue(CommonUsages.trigger, out float leftTrigger) &&
+			    (!rightReports || leftTrigger >= rightTrigger))
 			{
 				return deviceLeft;
 			}
-			if (deviceRight.TryGetFeatureValue(CommonUsages.trigger, out _))
+			if (rightReports)
 			{
 				return deviceRight;
 			}

@@ -19,7 +19,7 @@ namespace Bowser.Legacy.Tests
 		}
 
 		[Fact]
-		public void ClickAndEnterPlayHapticsOnTheLeftControllerFirstAndClickPlaysTheSound()
+		public void ClickAndEnterPlayHapticsOnTheHandPullingTheTriggerFurtherLeftOnATieAndClickPlaysTheSound()
 		{
 			XRController left = InputDevices.Connect(XRNode.LeftHand);
 			XRController right = InputDevices.Connect(XRNode.RightHand);
@@ -31,6 +31,13 @@ namespace Bowser.Legacy.Tests
 			Assert.Equal(new[] { (1u, 0.9f, 0.1f), (1u, 0.3f, 0.005f) }, left.hapticImpulses);
 			Assert.Empty(right.hapticImpulses);
 			Assert.Equal((new Vector3(0, 0, 0), BowserButtonData.SoundEffect.Generic2d), Assert.Single(recorder.clicks));
+
+			left.trigger = 0.1f;
+			right.trigger = 1;
+			trigger.OnPointerClick(new PointerEventData());
+
+			Assert.Equal(2, left.hapticImpulses.Count);
+			Assert.Equal(new[] { (1u, 0.9f, 0.1f) }, right.hapticImpulses);
 		}
 
 		[Fact]
