@@ -293,6 +293,12 @@ namespace Bowser.Legacy
 						break;
 					}
 				}
+
+				// A callback that disabled this button or an earlier one shifted the next button to i.
+				if (i < activeButtons.Count && activeButtons[i] != button)
+				{
+					--i;
+				}
 			}
 
 			//Remove the buttons that were marked for removal during the iteration
