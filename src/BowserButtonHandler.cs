@@ -163,10 +163,10 @@ namespace Bowser.Legacy
 					}
 				}
 
-				// Despite its name, this holds the seconds remaining, not a percentage. The blend
-				// used is 1 - remaining/duration. For example, with pressTime 0.05 and 0.02 left,
-				// t = 0.6. Lerp clamps t, so overshooting past zero stays at the end position.
-				float animationPercentage = button.stateTimer;
+				// The seconds left in the current state. The blend used is 1 - remaining/duration.
+				// For example, with pressTime 0.05 and 0.02 left, t = 0.6. Lerp clamps t, so
+				// overshooting past zero stays at the end position.
+				float timeRemaining = button.stateTimer;
 
 				switch (button.state)
 				{
@@ -181,7 +181,7 @@ namespace Bowser.Legacy
 									: button.pressedPosition;
 
 								button.buttonVisuals.transform.localPosition =
-									Vector3.Lerp(button.visualsIdlePosition, targetPosition, 1 - (animationPercentage / button.pressTime));
+									Vector3.Lerp(button.visualsIdlePosition, targetPosition, 1 - (timeRemaining / button.pressTime));
 
 								break;
 							}
@@ -191,12 +191,12 @@ namespace Bowser.Legacy
 								if (button.canBePressedDown)
 								{
 									button.buttonVisuals.transform.localPosition =
-										Vector3.Lerp(button.originalPosition, button.pressedDownPosition, 1 - (animationPercentage / button.pressTime));
+										Vector3.Lerp(button.originalPosition, button.pressedDownPosition, 1 - (timeRemaining / button.pressTime));
 								}
 								else
 								{
 									button.buttonVisuals.transform.localPosition =
-										Vector3.Lerp(button.pressedInPosition, button.pressedDownPosition, 1 - (animationPercentage / button.pressTime));
+										Vector3.Lerp(button.pressedInPosition, button.pressedDownPosition, 1 - (timeRemaining / button.pressTime));
 								}
 
 								break;
@@ -205,7 +205,7 @@ namespace Bowser.Legacy
 
 						// The pressed event fires at the end of the press animation, and only for
 						// local presses. Remote presses animate without raising it.
-						if (animationPercentage <= 0)
+						if (timeRemaining <= 0)
 						{
 							if (button.isLocalPress)
 							{
@@ -228,7 +228,7 @@ namespace Bowser.Legacy
 									: button.pressedPosition;
 
 								button.buttonVisuals.transform.localPosition =
-									Vector3.Lerp(targetPosition, button.visualsIdlePosition, 1 - (animationPercentage / button.returnTime));
+									Vector3.Lerp(targetPosition, button.visualsIdlePosition, 1 - (timeRemaining / button.returnTime));
 
 								break;
 							}
@@ -240,20 +240,20 @@ namespace Bowser.Legacy
 								if (button.canBePressedDown)
 								{
 									button.buttonVisuals.transform.localPosition =
-										Vector3.Lerp(button.pressedDownPosition, button.pressedInPosition, 1 - (animationPercentage / button.pressTime));
+										Vector3.Lerp(button.pressedDownPosition, button.pressedInPosition, 1 - (timeRemaining / button.pressTime));
 								}
 
 								if (!button.canBePressedDown)
 								{
 									button.buttonVisuals.transform.localPosition =
-										Vector3.Lerp(button.pressedDownPosition, button.originalPosition, 1 - (animationPercentage / button.pressTime));
+										Vector3.Lerp(button.pressedDownPosition, button.originalPosition, 1 - (timeRemaining / button.pressTime));
 								}
 
 								break;
 							}
 						}
 
-						if (animationPercentage <= 0)
+						if (timeRemaining <= 0)
 						{
 							EnterState(button, BowserButtonData.State.Idle);
 							// The flip happens after entering Idle, so the next press starts from
@@ -272,7 +272,7 @@ namespace Bowser.Legacy
 						if (button.pressEffect == BowserButtonData.PressEffect.Mechanical)
 						{
 							button.buttonVisuals.transform.localPosition =
-								Vector3.Lerp(button.originalPosition, button.pressedInPosition, 1 - (animationPercentage / button.pressTime));
+								Vector3.Lerp(button.originalPosition, button.pressedInPosition, 1 - (timeRemaining / button.pressTime));
 						}
 
 						break;
@@ -284,7 +284,7 @@ namespace Bowser.Legacy
 						if (button.pressEffect == BowserButtonData.PressEffect.Mechanical)
 						{
 							button.buttonVisuals.transform.localPosition =
-									Vector3.Lerp(button.pressedInPosition, button.originalPosition, 1 - (animationPercentage / button.pressTime));
+									Vector3.Lerp(button.pressedInPosition, button.originalPosition, 1 - (timeRemaining / button.pressTime));
 
 						}
 
